@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization;
-using zalririx.D2DUtils;
 
 namespace FindIt
 {
@@ -124,6 +123,7 @@ namespace FindIt
 		/// </summary>
 		public Size AutoResizeImageSize
 		{
+			get { return _ph.AutoResizeImageSize; }
 			set { _ph.AutoResizeImageSize = value; }
 		}
 

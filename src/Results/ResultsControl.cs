@@ -487,7 +487,7 @@ namespace FindIt.Results
             int prevPercent = 0;
 
             string strFilepath;
-            foreach (FindIt.Results.SearchItem item in arrItems)
+            foreach (SearchItem item in arrItems)
             {
                 // process image
                 strFilepath = item.Filepath;

@@ -130,7 +130,7 @@ namespace FindIt.Results
 			fileDesc.position = -1;
 			// Descriptors are packed back to back. With 24-byte descriptors, the third one starts
 			// at offset 48.
-			int ptr = (int)attachPtr;
+			long ptr = (long)attachPtr;
         
 			for (int i = 0; i < _attachments.Count; i++) 
 			{
@@ -151,7 +151,7 @@ namespace FindIt.Results
 			if (_lastMsg.files != IntPtr.Zero) 
 			{
 				int size = Marshal.SizeOf( typeof(MapiFileDesc) );
-				int ptr = (int)_lastMsg.files;
+				long ptr = (long)_lastMsg.files;
 				for (int i = 0; i < _lastMsg.fileCount; i++) 
 				{
 					// Frees the string copies made by StructureToPtr before the block itself is

@@ -8,7 +8,7 @@ namespace FindIt {
 	/// Panel that fills its client area with RoundedColor inside a rounded outline, adds an
 	/// optional drop shadow, and draws a two-tone raised border.
 	/// </summary>
-	public class RoundedPanel : System.Windows.Forms.Panel {
+	public class CustomPanel : System.Windows.Forms.Panel {
 		private System.Drawing.Color _roundedColor;
 		private System.Drawing.Rectangle _dropShadowRect;
 
@@ -57,7 +57,7 @@ namespace FindIt {
 			SolidBrush brush = new SolidBrush(_roundedColor);
 			// A radius of 10 makes each corner arc a 20 by 20 square cut from the client
 			// rectangle.
-			GraphicsPath path = getRoundedRectanglePath(this.ClientRectangle, 10);
+			GraphicsPath path = CommonUtils.GetRoundedRectanglePath(this.ClientRectangle, 10);
 			
 			g.FillPath(brush, path);
 
@@ -102,27 +102,6 @@ namespace FindIt {
 
 			// Call base implementation
 			base.OnPaint(pe);
-		}
-
-		/// <summary>
-		/// Builds four quarter arcs clockwise from the top-left corner; the path adds the straight
-		/// edges between them.
-		/// </summary>
-		private GraphicsPath getRoundedRectanglePath(Rectangle rect, int radius) {
-			int d = radius * 2;
-			Rectangle rArc = new Rectangle(rect.Location, new Size(d, d));
-			GraphicsPath path = new GraphicsPath();
-			
-			path.AddArc(rArc, 180, 90);
-			rArc.X = rect.Right - d;
-			path.AddArc(rArc, 270, 90);
-			rArc.Y = rect.Bottom - d;
-			path.AddArc(rArc, 0, 90);
-			rArc.X = rect.Left;
-			path.AddArc(rArc, 90, 90);
-			path.CloseFigure();
-
-			return path;
 		}
 	}
 }

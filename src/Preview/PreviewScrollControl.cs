@@ -3,9 +3,9 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace FindIt.Results
+namespace FindIt.Preview
 {
-	public class ResultsScrollWindow : System.Windows.Forms.ScrollableControl
+	public class PreviewScrollControl : System.Windows.Forms.ScrollableControl
 	{
 		private System.ComponentModel.Container components = null;
 
@@ -17,7 +17,7 @@ namespace FindIt.Results
 		private KeyDownUpDownDelegate KeyDownUpDownHandler;
 		private KeyDownLeftRightDelegate KeyDownLeftRightHandler;
 
-		public ResultsScrollWindow()
+		public PreviewScrollControl()
 		{
 			// This call is required by the Windows.Forms Designer.
 			InitializeComponent();
