@@ -1114,6 +1114,72 @@ namespace FindIt.Preview
 			}
 		}
 
+		/// <summary>
+		/// Remembers where a drag may start and takes the focus for the arrow keys. In thumbnail
+		/// view a click selects the picture under the pointer (Ctrl adds or removes it, Shift
+		/// selects the run from the anchor) and the results list follows; a click on a picture
+		/// that is already selected keeps the selection, so that all of it can be dragged.
+		/// </summary>
+		private void previewScrollControl1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			_startSelPoint = new Point(e.X, e.Y);
+			previewScrollControl1.Focus();
+			if (Prefs.Instance.ViewerMode != ViewerModeType.Thumbnail || e.X / 80 >= _cellWidthCount)
+			{
+				return;
+			}
+			int i = (e.X / 80) + ((e.Y - previewScrollControl1.AutoScrollPosition.Y) / 80) * _cellWidthCount;
+			if (i < 0 || i >= _thumbNails.Count)
+			{
+				return;
+			}
+			bool ctrl = (Control.ModifierKeys & Keys.Control) == Keys.Control;
+			bool shift = (Control.ModifierKeys & Keys.Shift) == Keys.Shift && _selAnchor >= 0;
+			if (ctrl || shift || !_selectedItems.Contains(i))
+			{
+				ArrayList newSelection = new ArrayList();
+				if (ctrl)
+				{
+					newSelection.AddRange(_selectedItems);
+					if (newSelection.Contains(i))
+					{
+						newSelection.Remove(i);
+					}
+					else
+					{
+						newSelection.Add(i);
+					}
+				}
+				else if (shift)
+				{
+					for (int n = Math.Min(_selAnchor, i); n <= Math.Max(_selAnchor, i); n++)
+					{
+						newSelection.Add(n);
+					}
+				}
+				else
+				{
+					newSelection.Add(i);
+				}
+				foreach (int index in _selectedItems)
+				{
+					((SearchItem) _thumbNails[index]).Selected = false;
+				}
+				_selectedItems = newSelection;
+				foreach (int index in _selectedItems)
+				{
+					((SearchItem) _thumbNails[index]).Selected = true;
+				}
+				if (!shift)
+				{
+					_selAnchor = i;
+				}
+				DelegateHandler.Instance.ViewerToResultsSelectionNotify(this, _selectedItems);
+			}
+			_selCurrent = i;
+			previewScrollControl1.Invalidate();
+		}
+
 		private void previewScrollControl1_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			// A drag starts only once the left button has moved more than 40 px on either axis
