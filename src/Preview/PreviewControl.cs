@@ -365,6 +365,8 @@ namespace FindIt.Preview
 
 		private void handleSearchStart(object sender)
 		{
+			// WMIAccess raises this on its search thread; the controls change on the UI thread
+			if (InvokeRequired) { BeginInvoke(new StartSearchDelegate(handleSearchStart), sender); return; }
 			_searchDone = false;
 			_thumbNails.Clear();
 			_selectedItems.Clear();
@@ -401,6 +403,7 @@ namespace FindIt.Preview
 
 		private void handleSearchAddItem(object sender, SearchItem item)
 		{
+			if (InvokeRequired) { BeginInvoke(new SearchAddItemDelegate(handleSearchAddItem), sender, item); return; }
 			// Items are keyed 0, 1, 2 in arrival order; keys stay contiguous because the table is
 			// cleared when a search starts.
 			item.Index = _thumbNails.Count;
@@ -413,6 +416,7 @@ namespace FindIt.Preview
 
 		private void handleSearchFinish (object sender)
 		{
+			if (InvokeRequired) { BeginInvoke(new EndSearchDelegate(handleSearchFinish), sender); return; }
 			_searchDone = true;
 			if (Prefs.Instance.ViewerMode == ViewerModeType.Thumbnail)
 			{

@@ -323,6 +323,8 @@ namespace FindIt.Results
 
 		private void handleStartSearch(object sender)
 		{
+            // WMIAccess raises this on its search thread; the controls change on the UI thread
+            if (InvokeRequired) { BeginInvoke(new StartSearchDelegate(handleStartSearch), sender); return; }
             // The list is disabled while it is emptied, and the count label is reset before the
             // first new result arrives.
             lvResults.Enabled = false;
@@ -337,6 +339,7 @@ namespace FindIt.Results
 
         private void handleSearchAddItem(object sender, SearchItem searchItem)
         {
+            if (InvokeRequired) { BeginInvoke(new SearchAddItemDelegate(handleSearchAddItem), sender, searchItem); return; }
             ListViewItem lvi = new ListViewItem();
             lvi.Text = searchItem.Filename;
             lvi.SubItems.Add(searchItem.DateCreated.ToShortDateString());
@@ -360,6 +363,7 @@ namespace FindIt.Results
 
 		private void handleEndSearch(object sender)
 		{
+            if (InvokeRequired) { BeginInvoke(new EndSearchDelegate(handleEndSearch), sender); return; }
 				btnAutoResize.Enabled = true;
 		}
 
