@@ -112,32 +112,37 @@ namespace FindIt
 		/// <summary>
 		/// Writes the picture rotated by angle, then scaled down (never up) to fit maxWidth x
 		/// maxHeight, to a temporary file in its own format and returns that file's path. A bound
-		/// of 0 leaves that side unbounded. The file is deleted when the program closes.
+		/// of 0 leaves that side unbounded. The file is deleted when the program closes. When the
+		/// picture can't be read, no file is written at the returned path.
 		/// </summary>
 		public static string ProcessImage(string filepath, int maxWidth, int maxHeight, int angle)
 		{
-			using (Image source = new Bitmap(filepath))
+			// The name differs from the source's, since the drag copies the result back under the
+			// source's own name in the same folder.
+			string tempFilepath = Path.Combine(FindItDirectory.GetAppTempDirectory(),
+				Path.GetFileNameWithoutExtension(filepath) + "_temp" + Path.GetExtension(filepath));
+			tempFilepath = TempFileHolder.Instance.CreateTempFileName(tempFilepath);
+			try
 			{
-				ImageFormat format = source.RawFormat;
-				source.RotateFlip(GetRotateFlipType(angle));
-
-				int width = (maxWidth > 0) ? maxWidth : source.Width;
-				int height = (maxHeight > 0) ? maxHeight : source.Height;
-				Size size = scaleToFit(source.Size, width, height, false);
-
-				// The name differs from the source's, since the drag copies the result back under
-				// the source's own name in the same folder.
-				string tempFilepath = Path.Combine(FindItDirectory.GetAppTempDirectory(),
-					Path.GetFileNameWithoutExtension(filepath) + "_temp" + Path.GetExtension(filepath));
-				tempFilepath = TempFileHolder.Instance.CreateTempFileName(tempFilepath);
-
-				using (Image result = resize(source, size))
+				using (Image source = new Bitmap(filepath))
 				{
-					result.Save(tempFilepath, format);
+					ImageFormat format = source.RawFormat;
+					source.RotateFlip(GetRotateFlipType(angle));
+
+					int width = (maxWidth > 0) ? maxWidth : source.Width;
+					int height = (maxHeight > 0) ? maxHeight : source.Height;
+					using (Image result = resize(source, scaleToFit(source.Size, width, height, false)))
+					{
+						result.Save(tempFilepath, format);
+					}
 				}
 				TempFileHolder.Instance.AddFile(tempFilepath);
-				return tempFilepath;
 			}
+			catch (Exception)
+			{
+				// The email worker leaves out an attachment whose file is missing
+			}
+			return tempFilepath;
 		}
 
 		public static string ProcessImage(string filepath, ImageEmailQuality quality, int angle)

@@ -71,7 +71,7 @@ namespace FindIt
 
 							FileInfo fileinfo = new FileInfo(filepath);
 							string path = fileinfo.DirectoryName;
-							string copytoFilename = path + "\\" + item.Filename;
+							string copytoFilename = Path.Combine(path, item.Filename);
 						
 							// Overwrite is allowed, so an earlier copy with the same name is
 							// replaced.
@@ -90,7 +90,7 @@ namespace FindIt
 							// Same copy-back as the resize branch, applied to the rotated result.
 							FileInfo fileinfo = new FileInfo(filepath);
 							string path = fileinfo.DirectoryName;
-							string copytoFilename = path + "\\" + item.Filename;
+							string copytoFilename = Path.Combine(path, item.Filename);
 						
 							File.Copy(filepath, copytoFilename, true);
 

@@ -45,7 +45,7 @@ namespace FindIt
 				newFilename += "_temp";
 				newFilename += ext;
 
-				tempFilepath = info.Directory + "\\" + newFilename;
+				tempFilepath = Path.Combine(info.DirectoryName, newFilename);
 			}
 			
 			return tempFilepath;
