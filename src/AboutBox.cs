@@ -34,25 +34,25 @@ namespace FindIt
 			this.lblProduct.Font = new System.Drawing.Font("Trebuchet MS", 12F, System.Drawing.FontStyle.Bold);
 			this.lblProduct.Location = new System.Drawing.Point(16, 16);
 			this.lblProduct.Name = "lblProduct";
-			this.lblProduct.Size = new System.Drawing.Size(328, 24);
+			this.lblProduct.Size = new System.Drawing.Size(368, 24);
 			// 
 			// lblVersion
 			// 
 			this.lblVersion.Location = new System.Drawing.Point(16, 48);
 			this.lblVersion.Name = "lblVersion";
-			this.lblVersion.Size = new System.Drawing.Size(328, 20);
+			this.lblVersion.Size = new System.Drawing.Size(368, 20);
 			// 
 			// lblCopyright
 			// 
 			this.lblCopyright.Location = new System.Drawing.Point(16, 72);
 			this.lblCopyright.Name = "lblCopyright";
-			this.lblCopyright.Size = new System.Drawing.Size(328, 20);
+			this.lblCopyright.Size = new System.Drawing.Size(368, 20);
 			this.lblCopyright.Text = "Copyright 2005, Example Software LLC, All Rights Reserved";
 			// 
 			// btnOK
 			// 
 			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
-			this.btnOK.Location = new System.Drawing.Point(269, 104);
+			this.btnOK.Location = new System.Drawing.Point(309, 104);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new System.Drawing.Size(75, 24);
 			this.btnOK.TabIndex = 0;
@@ -62,7 +62,7 @@ namespace FindIt
 			// 
 			this.AcceptButton = this.btnOK;
 			this.CancelButton = this.btnOK;
-			this.ClientSize = new System.Drawing.Size(360, 140);
+			this.ClientSize = new System.Drawing.Size(400, 140);
 			this.Controls.Add(this.lblProduct);
 			this.Controls.Add(this.lblVersion);
 			this.Controls.Add(this.lblCopyright);
