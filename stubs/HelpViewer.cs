@@ -3,6 +3,7 @@
 // address where there is no local page.
 using System.Drawing;
 using System.IO;
+using System.Net;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
@@ -15,11 +16,12 @@ namespace BravaLor.PTGControls.HelpViewer
 			string text = "Help is at " + remoteHelp;
 			if (File.Exists(localHelp))
 			{
-				text = Regex.Replace(File.ReadAllText(localHelp), "<[^>]*>", "").Trim();
+				text = WebUtility.HtmlDecode(Regex.Replace(File.ReadAllText(localHelp), "<[^>]*>", "")).Trim();
 			}
 			TextBox textBox = new TextBox();
 			textBox.Multiline = true;
 			textBox.ReadOnly = true;
+			textBox.TabStop = false;
 			textBox.ScrollBars = ScrollBars.Vertical;
 			textBox.Dock = DockStyle.Fill;
 			textBox.Text = text.Replace("\r\n", "\n").Replace("\n", "\r\n");
