@@ -1,0 +1,154 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using FindIt;
+using Xunit;
+
+namespace FindIt.Tests
+{
+	/// <summary>
+	/// The results panel: sort, view, find, copy, drag and auto-resize (jobs 3, 7, 8, 10, 11, 12).
+	/// </summary>
+	public class ResultsTests
+	{
+		[Fact]
+		public void ColumnsSortByFileNameByDateAndByLocation()
+		{
+			string dir = App.Pictures("sort", 20, 20, Path.Combine("z", "a.jpg"), Path.Combine("y", "b.jpg"), Path.Combine("x", "c.jpg"));
+			// The dates' short text sorts otherwise than the dates themselves
+			File.SetLastWriteTime(Path.Combine(dir, "y", "b.jpg"), new DateTime(2010, 9, 5));
+			File.SetLastWriteTime(Path.Combine(dir, "x", "c.jpg"), new DateTime(2011, 10, 1));
+			File.SetLastWriteTime(Path.Combine(dir, "z", "a.jpg"), new DateTime(2012, 2, 1));
+			App.Search(dir, "");
+
+			Assert.Equal(new[] { "a.jpg", "b.jpg", "c.jpg" }, SortBy(0));
+			Assert.Equal(new[] { "b.jpg", "c.jpg", "a.jpg" }, SortBy(1));
+			Assert.Equal(new[] { "c.jpg", "b.jpg", "a.jpg" }, SortBy(2));
+		}
+
+		private static string[] SortBy(int column)
+		{
+			App.Call(App.Results, "lvResults_ColumnClick", App.List, new ColumnClickEventArgs(column));
+			return App.ListedNames();
+		}
+
+		[Fact]
+		public void ViewAndFindHandTheSelectionOnAndEndQuietlyWhereNothingOpensIt()
+		{
+			string dir = App.Pictures("view", 20, 20, "v.jpg");
+			App.Search(dir, "");
+			App.Select("v.jpg");
+			App.UI(() => App.Field<MenuItem>(App.Form, "menuView").PerformClick());
+			App.UI(() => App.Field<MenuItem>(App.Form, "menuFind").PerformClick());
+			App.Call(App.Results, "lvResults_DoubleClick", App.List, EventArgs.Empty);
+		}
+
+		[Fact]
+		public void CopyPutsTheFirstSelectedPictureOnTheClipboardResizedWhenAutoResizeIsOn()
+		{
+			string dir = App.Pictures("copy", 400, 300, "c1.jpg", "c2.jpg");
+			App.Search(dir, "");
+			App.Select("c1.jpg", "c2.jpg");
+			Prefs.Instance.AutoResizeImageOn = true;
+			Prefs.Instance.AutoResizeImageSize = new Size(100, 100);
+			try
+			{
+				App.UI(() => App.Field<MenuItem>(App.Form, "menuCopy").PerformClick());
+				// Mono keeps the picture under its type's name, where .NET also offers it as Bitmap
+				Assert.Equal(new Size(100, 75), App.UI(() => ((Bitmap) Clipboard.GetDataObject().GetData(typeof(Bitmap))).Size));
+			}
+			finally
+			{
+				Prefs.Instance.AutoResizeImageOn = false;
+			}
+		}
+
+		[Fact]
+		public void DraggedPicturesAreRotatedOrResizedCopiesUnderTheirOwnNamesElseTheOriginals()
+		{
+			string dir = App.Pictures("drag", 400, 300, "d1.jpg", "d2.png");
+			App.Search(dir, "");
+			SearchItem[] items = App.UI(() => App.List.Items.Cast<ListViewItem>().Select(i => (SearchItem) i.Tag).OrderBy(i => i.Filename).ToArray());
+
+			Assert.Equal(new[] { Path.Combine(dir, "d1.jpg"), Path.Combine(dir, "d2.png") }, Drop(items));
+
+			items[0].RotateAngle = 90;
+			string[] rotated = Drop(items);
+			Assert.Equal("d1.jpg", Path.GetFileName(rotated[0]));
+			Assert.NotEqual(dir, Path.GetDirectoryName(rotated[0]));
+			Assert.Equal(new Size(300, 400), PictureSize(rotated[0]));
+			Assert.Equal(Path.Combine(dir, "d2.png"), rotated[1]);
+
+			Prefs.Instance.AutoResizeImageOn = true;
+			Prefs.Instance.AutoResizeImageSize = new Size(200, 200);
+			try
+			{
+				string[] resized = Drop(items);
+				Assert.Equal(new Size(150, 200), PictureSize(resized[0]));
+				Assert.Equal(new Size(200, 150), PictureSize(resized[1]));
+				Assert.Equal("d2.png", Path.GetFileName(resized[1]));
+			}
+			finally
+			{
+				Prefs.Instance.AutoResizeImageOn = false;
+			}
+		}
+
+		/// <summary>
+		/// The files that a drop target receives from a drag of these items.
+		/// </summary>
+		private static string[] Drop(SearchItem[] items)
+		{
+			SearchDataObject data = new SearchDataObject();
+			data.SetCustomData(new ArrayList(items));
+			return (string[]) data.GetData(DataFormats.FileDrop);
+		}
+
+		private static Size PictureSize(string path)
+		{
+			using (Image image = Image.FromFile(path))
+			{
+				return image.Size;
+			}
+		}
+
+		[Fact]
+		public void TheAutoSizeDialogSetsAutoResizeAndTheToggleButtonAndItsTooltipFollow()
+		{
+			Control button = App.Field<Control>(App.Results, "btnAutoResize");
+			Func<string> tooltip = () => App.Field<ToolTip>(App.Results, "toolTipButton").GetToolTip(button);
+			Prefs.Instance.AutoResizeImageOn = false;
+
+			App.Post(App.Form, "menuAutoSizeImage_Click", null, EventArgs.Empty);
+			Form dialog = App.WaitForForm(f => f is AutoResizeImageDlg);
+			App.UI(() => App.Field<TextBox>(dialog, "txtWidth").Text = "");
+			App.Click(dialog, "OK");
+			Form refusal = App.WaitForForm(f => f.GetType().Name == "MessageBoxForm");
+			App.Click(refusal, "OK");
+			App.WaitFor(() => !refusal.Visible);
+			Assert.True(App.UI(() => dialog.Visible));
+			Assert.False(Prefs.Instance.AutoResizeImageOn);
+
+			App.UI(() =>
+			{
+				App.Field<CheckBox>(dialog, "chkAutoResize").Checked = true;
+				App.Field<TextBox>(dialog, "txtWidth").Text = "300";
+				App.Field<TextBox>(dialog, "txtHeight").Text = "200";
+			});
+			App.Click(dialog, "OK");
+			App.WaitFor(() => !dialog.Visible);
+			Assert.True(Prefs.Instance.AutoResizeImageOn);
+			Assert.Equal(new Size(300, 200), Prefs.Instance.AutoResizeImageSize);
+			Assert.True(App.UI(() => ((TalviLia.WinForms.ImageButton) button).Checked));
+			Assert.Contains("300 x 200", App.UI(tooltip));
+
+			App.Call(App.Results, "btnAutoResize_Click", button, EventArgs.Empty);
+			Assert.False(Prefs.Instance.AutoResizeImageOn);
+			Assert.False(App.UI(() => ((TalviLia.WinForms.ImageButton) button).Checked));
+			Assert.Contains("disabled", App.UI(tooltip));
+		}
+	}
+}
