@@ -97,6 +97,19 @@ namespace FindIt.Tests
 			}
 		}
 
+		[Fact]
+		public void AProcessedCopyBesideAStaleTemporaryFileGetsANameOfItsOwn()
+		{
+			string dir = App.Pictures("stale", 400, 300, "s.jpg");
+			string stale = Path.Combine(FindItDirectory.GetAppTempDirectory(), "s_temp.jpg");
+			File.WriteAllText(stale, "left by an earlier run");
+
+			string copy = CommonUtils.ProcessImage(Path.Combine(dir, "s.jpg"), 200, 200, 0);
+			Assert.NotEqual(stale, copy);
+			Assert.Equal(FindItDirectory.GetAppTempDirectory(), Path.GetDirectoryName(copy));
+			Assert.Equal(new Size(200, 150), PictureSize(copy));
+		}
+
 		/// <summary>
 		/// The files that a drop target receives from a drag of these items.
 		/// </summary>
