@@ -41,7 +41,7 @@ namespace FindIt
 			this.SetData(DataFormats.FileDrop, files);
 		}
 
-		public override object GetData(string type) {
+		public override object GetData(string type, bool autoConvert) {
 			if (DataFormats.FileDrop == type) {
 				// drag and drop actually uses GetData
 				// we'll get the files at this time to cope with potential
@@ -120,7 +120,7 @@ namespace FindIt
 				}
 			}
 
-			return base.GetData (type);
+			return base.GetData (type, autoConvert);
 		}
 	}
 }

@@ -117,7 +117,8 @@ namespace FindIt.Tests
 		{
 			SearchDataObject data = new SearchDataObject();
 			data.SetCustomData(new ArrayList(items));
-			return (string[]) data.GetData(DataFormats.FileDrop);
+			// As Mono's X11 drag source asks for them
+			return (string[]) data.GetData(DataFormats.FileDrop, true);
 		}
 
 		private static Size PictureSize(string path)
