@@ -14,6 +14,18 @@ using Xunit;
 
 namespace FindIt.Tests
 {
+	[CollectionDefinition("App")]
+	public class AppCollection : ICollectionFixture<AppCollection.CleanUpAtEnd>
+	{
+		public class CleanUpAtEnd : IDisposable
+		{
+			public void Dispose()
+			{
+				App.CleanUp();
+			}
+		}
+	}
+
 	/// <summary>
 	/// Starts the program once for every test, as FindItMainForm.Main does, on a UI thread of its
 	/// own, answers the licence prompt with demo mode, and drives the window from the test thread.
@@ -177,6 +189,15 @@ namespace FindIt.Tests
 			// The panels take the results in on the UI thread
 			WaitFor(() => Field<Button>(search, "btnSearch").Text == "Search");
 			return UI(() => Field<Label>(Results, "lblResultsCount").Text);
+		}
+
+		/// <summary>
+		/// After the last test: the temporary pictures and this run's folder go.
+		/// </summary>
+		public static void CleanUp()
+		{
+			TempFileHolder.Instance.DeleteFiles();
+			Directory.Delete(Dir, true);
 		}
 
 		public static Control Results { get { return Field<Control>(Form, "resultsControl1"); } }

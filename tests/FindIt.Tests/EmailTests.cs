@@ -15,6 +15,7 @@ namespace FindIt.Tests
 	/// Email (job 9): the chosen pictures at a quality, through the progress dialog, to the mail
 	/// client's stand-in, which prints the message on standard output.
 	/// </summary>
+	[Collection("App")]
 	public class EmailTests
 	{
 		[DllImport("libc")]

@@ -11,6 +11,7 @@ namespace FindIt.Tests
 	/// <summary>
 	/// Help and About (jobs 14 and 15).
 	/// </summary>
+	[Collection("App")]
 	public class HelpAboutTests
 	{
 		[Fact]

@@ -12,6 +12,7 @@ namespace FindIt.Tests
 	/// <summary>
 	/// The results panel: sort, view, find, copy, drag and auto-resize (jobs 3, 7, 8, 10, 11, 12).
 	/// </summary>
+	[Collection("App")]
 	public class ResultsTests
 	{
 		[Fact]
@@ -105,6 +106,7 @@ namespace FindIt.Tests
 			File.WriteAllText(stale, "left by an earlier run");
 
 			string copy = CommonUtils.ProcessImage(Path.Combine(dir, "s.jpg"), 200, 200, 0);
+			File.Delete(stale);
 			Assert.NotEqual(stale, copy);
 			Assert.Equal(FindItDirectory.GetAppTempDirectory(), Path.GetDirectoryName(copy));
 			Assert.Equal(new Size(200, 150), PictureSize(copy));

@@ -10,6 +10,7 @@ namespace FindIt.Tests
 	/// <summary>
 	/// Searching through the search panel (job 2) and the matching rules WMIAccess holds.
 	/// </summary>
+	[Collection("App")]
 	public class SearchTests
 	{
 		private static readonly string Folder = App.Pictures("search", 20, 20,

@@ -11,6 +11,7 @@ namespace FindIt.Tests
 	/// <summary>
 	/// Start, unlock, preferences, menus and exit (jobs 1, 13, 16 and 17).
 	/// </summary>
+	[Collection("App")]
 	public class StartTests
 	{
 		[Fact]

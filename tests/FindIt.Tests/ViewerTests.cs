@@ -12,6 +12,7 @@ namespace FindIt.Tests
 	/// <summary>
 	/// The viewer: full view, rotation and thumbnails (jobs 4, 5 and 6).
 	/// </summary>
+	[Collection("App")]
 	public class ViewerTests
 	{
 		private static readonly string Folder = makeFolder();
