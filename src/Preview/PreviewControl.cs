@@ -1120,9 +1120,9 @@ namespace FindIt.Preview
 
 		/// <summary>
 		/// Remembers where a drag may start and takes the focus for the arrow keys. In thumbnail
-		/// view a click selects the picture under the pointer (Ctrl adds or removes it, Shift
-		/// selects the run from the anchor) and the results list follows; a click on a picture
-		/// that is already selected keeps the selection, so that all of it can be dragged.
+		/// view a click selects the picture under the pointer and the results list follows; a
+		/// click on a picture that is already selected keeps the selection, so that all of it can
+		/// be dragged.
 		/// </summary>
 		private void previewScrollControl1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
@@ -1137,47 +1137,16 @@ namespace FindIt.Preview
 			{
 				return;
 			}
-			bool ctrl = (Control.ModifierKeys & Keys.Control) == Keys.Control;
-			bool shift = (Control.ModifierKeys & Keys.Shift) == Keys.Shift && _selAnchor >= 0;
-			if (ctrl || shift || !_selectedItems.Contains(i))
+			if (!_selectedItems.Contains(i))
 			{
-				ArrayList newSelection = new ArrayList();
-				if (ctrl)
-				{
-					newSelection.AddRange(_selectedItems);
-					if (newSelection.Contains(i))
-					{
-						newSelection.Remove(i);
-					}
-					else
-					{
-						newSelection.Add(i);
-					}
-				}
-				else if (shift)
-				{
-					for (int n = Math.Min(_selAnchor, i); n <= Math.Max(_selAnchor, i); n++)
-					{
-						newSelection.Add(n);
-					}
-				}
-				else
-				{
-					newSelection.Add(i);
-				}
 				foreach (int index in _selectedItems)
 				{
 					((SearchItem) _thumbNails[index]).Selected = false;
 				}
-				_selectedItems = newSelection;
-				foreach (int index in _selectedItems)
-				{
-					((SearchItem) _thumbNails[index]).Selected = true;
-				}
-				if (!shift)
-				{
-					_selAnchor = i;
-				}
+				_selectedItems.Clear();
+				_selectedItems.Add(i);
+				((SearchItem) _thumbNails[i]).Selected = true;
+				_selAnchor = i;
 				DelegateHandler.Instance.ViewerToResultsSelectionNotify(this, _selectedItems);
 			}
 			_selCurrent = i;
