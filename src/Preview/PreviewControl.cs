@@ -949,7 +949,7 @@ namespace FindIt.Preview
 			bool onScreenDone = false;
 
 			Image noImage = CommonUtils.LoadMediaImage("NoImage.png");
-			while (_searchDone == false || onScreenDone == false)
+			while ((_searchDone == false || onScreenDone == false) && _cancelThread == false)
 			{
 				// Start with thumbnails on the page
 				int start = -1;
