@@ -38,6 +38,7 @@ namespace FindIt.Tests
 		public static Rectangle StartBounds;
 		private static FindItMainForm _form;
 		private static bool _starting;
+		private static Thread _ui;
 
 		public static FindItMainForm Form
 		{
@@ -65,11 +66,11 @@ namespace FindIt.Tests
 			Prefs.Instance.AppLocation = SavedLocation;
 			Prefs.Instance.Persist();
 
-			Thread ui = new Thread(() => typeof(FindItMainForm)
+			_ui = new Thread(() => typeof(FindItMainForm)
 				.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.IsBackground = true;
-			ui.Start();
+			_ui.SetApartmentState(ApartmentState.STA);
+			_ui.IsBackground = true;
+			_ui.Start();
 
 			Form prompt = WaitForPrompt();
 			_form = (FindItMainForm) WaitForForm(f => f is FindItMainForm);
@@ -192,11 +193,16 @@ namespace FindIt.Tests
 		}
 
 		/// <summary>
-		/// After the last test: the temporary pictures and this run's folder go.
+		/// After the last test the program closes, which deletes its temporary pictures, and then
+		/// this run's folder goes: the viewer still shows pictures from it until then.
 		/// </summary>
 		public static void CleanUp()
 		{
-			TempFileHolder.Instance.DeleteFiles();
+			if (_form != null)
+			{
+				UI(() => _form.Close());
+				_ui.Join(10000);
+			}
 			Directory.Delete(Dir, true);
 		}
 
