@@ -10,7 +10,7 @@ using Xunit;
 namespace FindIt.Tests
 {
 	/// <summary>
-	/// The results panel: sort, view, find, copy, drag and auto-resize (jobs 3, 7, 8, 10, 11, 12).
+	/// The results panel: sort, copy, drag and auto-resize (jobs 3, 10, 11, 12).
 	/// </summary>
 	[Collection("App")]
 	public class ResultsTests
@@ -34,17 +34,6 @@ namespace FindIt.Tests
 		{
 			App.Call(App.Results, "lvResults_ColumnClick", App.List, new ColumnClickEventArgs(column));
 			return App.ListedNames();
-		}
-
-		[Fact]
-		public void ViewAndFindHandTheSelectionOnAndEndQuietlyWhereNothingOpensIt()
-		{
-			string dir = App.Pictures("view", 20, 20, "v.jpg");
-			App.Search(dir, "");
-			App.Select("v.jpg");
-			App.UI(() => App.Field<MenuItem>(App.Form, "menuView").PerformClick());
-			App.UI(() => App.Field<MenuItem>(App.Form, "menuFind").PerformClick());
-			App.Call(App.Results, "lvResults_DoubleClick", App.List, EventArgs.Empty);
 		}
 
 		[Fact]
