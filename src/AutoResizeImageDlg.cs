@@ -114,20 +114,24 @@ namespace FindIt
 		}
 
 		/// <summary>
-		/// Stores the settings and tells the results panel, unless a size is not a positive whole
-		/// number: then the dialog says so and stays open.
+		/// Stores the settings and tells the results panel. The size is stored when both values are
+		/// positive whole numbers; otherwise, with auto-resize checked, the dialog says so and stays
+		/// open, and with it unchecked the stored size is kept.
 		/// </summary>
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
 			int width, height;
-			if (!int.TryParse(txtWidth.Text, out width) || width <= 0 ||
-				!int.TryParse(txtHeight.Text, out height) || height <= 0)
+			if (int.TryParse(txtWidth.Text, out width) && width > 0 &&
+				int.TryParse(txtHeight.Text, out height) && height > 0)
+			{
+				Prefs.Instance.AutoResizeImageSize = new Size(width, height);
+			}
+			else if (chkAutoResize.Checked)
 			{
 				MessageBox.Show("The maximum width and height must be whole numbers greater than 0.", Text);
 				return;
 			}
 			Prefs.Instance.AutoResizeImageOn = chkAutoResize.Checked;
-			Prefs.Instance.AutoResizeImageSize = new Size(width, height);
 			DelegateHandler.Instance.AutoResizeChangedNotify(this);
 			DialogResult = DialogResult.OK;
 		}

@@ -13,8 +13,17 @@ namespace FindIt.Tests
 	/// The results panel: sort, copy, drag and auto-resize (jobs 3, 10, 11, 12).
 	/// </summary>
 	[Collection("App")]
-	public class ResultsTests
+	public class ResultsTests : IDisposable
 	{
+		/// <summary>
+		/// A dialog that a failed test leaves open would hold up every later test.
+		/// </summary>
+		public void Dispose()
+		{
+			foreach (Form open in App.OpenForms().Where(f => f.Visible && f.Modal).Reverse())
+				App.UI(() => open.Close());
+		}
+
 		[Fact]
 		public void ColumnsSortByFileNameByDateAndByLocation()
 		{
@@ -125,18 +134,28 @@ namespace FindIt.Tests
 		{
 			Control button = App.Field<Control>(App.Results, "btnAutoResize");
 			Func<string> tooltip = () => App.Field<ToolTip>(App.Results, "toolTipButton").GetToolTip(button);
+			// As at a first start: no size yet, and the toggle button turns auto-resize on at 0 x 0
 			Prefs.Instance.AutoResizeImageOn = false;
+			Prefs.Instance.AutoResizeImageSize = Size.Empty;
+			App.Call(App.Results, "btnAutoResize_Click", button, EventArgs.Empty);
 
-			App.Post(App.Form, "menuAutoSizeImage_Click", null, EventArgs.Empty);
-			Form dialog = App.WaitForForm(f => f is AutoResizeImageDlg);
-			App.UI(() => App.Field<TextBox>(dialog, "txtWidth").Text = "");
+			Form dialog = OpenAutoSizeDialog();
 			App.Click(dialog, "OK");
 			Form refusal = App.WaitForForm(f => f.GetType().Name == "MessageBoxForm");
 			App.Click(refusal, "OK");
 			App.WaitFor(() => !refusal.Visible);
 			Assert.True(App.UI(() => dialog.Visible));
-			Assert.False(Prefs.Instance.AutoResizeImageOn);
+			Assert.True(Prefs.Instance.AutoResizeImageOn);
 
+			// Unchecked, the size does not matter
+			App.UI(() => App.Field<CheckBox>(dialog, "chkAutoResize").Checked = false);
+			App.Click(dialog, "OK");
+			App.WaitFor(() => !dialog.Visible);
+			Assert.False(Prefs.Instance.AutoResizeImageOn);
+			Assert.False(App.UI(() => ((TalviLia.WinForms.ImageButton) button).Checked));
+			Assert.Contains("disabled", App.UI(tooltip));
+
+			dialog = OpenAutoSizeDialog();
 			App.UI(() =>
 			{
 				App.Field<CheckBox>(dialog, "chkAutoResize").Checked = true;
@@ -152,8 +171,12 @@ namespace FindIt.Tests
 
 			App.Call(App.Results, "btnAutoResize_Click", button, EventArgs.Empty);
 			Assert.False(Prefs.Instance.AutoResizeImageOn);
-			Assert.False(App.UI(() => ((TalviLia.WinForms.ImageButton) button).Checked));
-			Assert.Contains("disabled", App.UI(tooltip));
+		}
+
+		private static Form OpenAutoSizeDialog()
+		{
+			App.Post(App.Form, "menuAutoSizeImage_Click", null, EventArgs.Empty);
+			return App.WaitForForm(f => f is AutoResizeImageDlg);
 		}
 	}
 }
