@@ -340,12 +340,13 @@ namespace FindIt.Preview
 		private void handleViewerChange(object sender, SearchItem item)
 		{
 			_item = item;
+			_image = null;
 			if (Prefs.Instance.ViewerMode == ViewerModeType.Full)
 			{
 				try
 				{
 					// Only full view loads the picture, with the item's stored rotation applied;
-					// in thumbnail view just the item is recorded.
+					// in thumbnail view just the item is recorded and the old picture dropped.
 					_image = new Bitmap(item.Filepath);
 					_image.RotateFlip(CommonUtils.GetRotateFlipType(item.RotateAngle));
 					btnRotateClockwise.Enabled = true;

@@ -119,6 +119,28 @@ namespace FindIt.Tests
 		}
 
 		[Fact]
+		public void AThumbnailPickedInTheViewerShowsItsOwnDateTakenAndNoOtherPicturesDate()
+		{
+			ShowView("btnFullView_Click");
+			App.Search(Folder, "*.jpg");
+			App.Select("exif.jpg");
+			App.UI(() => App.Preview.Refresh());
+			ShowView("btnThumbnailView_Click");
+			SearchItem[] items = App.UI(() => App.List.Items.Cast<ListViewItem>().Select(i => (SearchItem) i.Tag).ToArray());
+			App.WaitFor(() => items.All(i => i.ThumbNail != null));
+			SearchItem big = items.Single(i => i.Filename == "big.jpg");
+			int columns = App.UI(() => App.Field<int>(App.Preview, "_cellWidthCount"));
+
+			App.Call(App.Preview, "previewScrollControl1_MouseDown", ScrollControl,
+				new MouseEventArgs(MouseButtons.Left, 1, big.Index % columns * 80 + 30, big.Index / columns * 80 + 30, 0));
+			App.UI(() => App.Preview.Refresh());
+			ShowView("btnFullView_Click");
+			App.UI(() => App.Preview.Refresh());
+			Assert.Equal("", big.DateTaken);
+			Assert.Equal(new DateTime(2021, 7, 4, 15, 30, 0).ToString("g"), items.Single(i => i.Filename == "exif.jpg").DateTaken);
+		}
+
+		[Fact]
 		public void ThumbnailKeysMoveTheSelectionAndTheResultsListFollowsBothWays()
 		{
 			App.Search(Folder, "small");
