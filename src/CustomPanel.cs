@@ -69,36 +69,41 @@ namespace FindIt {
 				rectShadow.Offset(3, 3);
 				SolidBrush brushShadow = new SolidBrush(Color.FromArgb(140, 0, 0, 0));
 				g.FillRectangle(brushShadow, rectShadow);
+				brushShadow.Dispose();
 			}
 			
 			// Draw border raised
-			Rectangle clipLight = ClientRectangle;
-			// The light pass and the dark pass use different clip areas, so each colour shows on
-			// different sides of the outline.
-			clipLight.Height -= 4;
-			clipLight.Width -= 4;
-			clipLight.X += 4;
-			clipLight.Y += 4;
-
-			Pen penLight = new Pen(SystemColors.ControlLight);
-			g.TranslateTransform(-1, -1);
-			g.SetClip(clipLight);
-			g.DrawPath(penLight, path);
-
 			Rectangle clipDark = ClientRectangle;
-			clipDark.Height -= 3;
-			clipDark.Width -= 3;
+			// The dark pass and the light pass use different clip areas: the dark colour shows on
+			// the bottom and right sides of the outline, the light one on the top and left.
+			clipDark.Height -= 4;
+			clipDark.Width -= 4;
+			clipDark.X += 4;
+			clipDark.Y += 4;
 
 			Pen penDark = new Pen(SystemColors.ControlDark);
-			// Transforms accumulate: -1 and then +2 leaves the dark pass one pixel down and right
-			// of the path.
-			g.TranslateTransform(2, 2);
+			g.TranslateTransform(-1, -1);
 			g.SetClip(clipDark);
 			g.DrawPath(penDark, path);
+
+			Rectangle clipLight = ClientRectangle;
+			clipLight.Height -= 3;
+			clipLight.Width -= 3;
+
+			Pen penLight = new Pen(SystemColors.ControlLight);
+			// Transforms accumulate: -1 and then +2 leaves the light pass one pixel down and right
+			// of the path.
+			g.TranslateTransform(2, 2);
+			g.SetClip(clipLight);
+			g.DrawPath(penLight, path);
 
 			// Reset clip and transform so base painting gets an unaltered Graphics.
 			g.ResetClip();
 			g.ResetTransform();
+			brush.Dispose();
+			path.Dispose();
+			penDark.Dispose();
+			penLight.Dispose();
 
 			// Call base implementation
 			base.OnPaint(pe);

@@ -445,6 +445,7 @@ namespace FindIt
 			for (int i = 0; i < 3; i++)
 			{
 				rectShadow.Offset(1, 1);
+				g.Dispose();
 				g = CommonUtils.GetRoundedRectanglePath(rectShadow, 20);
 				e.Graphics.FillPath(sbShadow, g);			
 			}
@@ -454,6 +455,20 @@ namespace FindIt
 			string s = "Copyright 2005, Example Software LLC, All Rights Reserved";
 
 			e.Graphics.DrawString(s, f, sb, panelMain.Left + 20, panelMain.Bottom + 3);
+
+			// What this paint made is released with it
+			backgroundImageMarble.Dispose();
+			ptglogo.Dispose();
+			bclogo.Dispose();
+			sbShadow.Dispose();
+			sbBlack.Dispose();
+			mtb.Dispose();
+			bmMarbleTexture.Dispose();
+			sbGrayHeader.Dispose();
+			path.Dispose();
+			g.Dispose();
+			f.Dispose();
+			sb.Dispose();
 		}
 
 		private void FindItMainForm_Load(object sender, EventArgs e)
@@ -504,8 +519,9 @@ namespace FindIt
 			Prefs p = Prefs.Instance;
 
 			// Store the window state before forcing Normal, so the Location and Size read below
-			// are the restored bounds, not the maximized or minimized ones.
-			p.AppWindowState = WindowState;
+			// are the restored bounds, not the maximized or minimized ones. A minimized window is
+			// stored as Normal, so the next start is not minimized.
+			p.AppWindowState = (WindowState == FormWindowState.Minimized) ? FormWindowState.Normal : WindowState;
 			this.WindowState = FormWindowState.Normal;
 			
 			p.AppLocation = Location;

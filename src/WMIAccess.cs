@@ -91,13 +91,9 @@ namespace FindIt
 		}
 
 		public void SearchActiveDrives(SearchFilterArgs e) {
-			_flags = e.Flags;
-			_searchText = e.SearchText;
-			_searchDir = e.SearchDir;
-
-			// Cleared before the Join, so a search still running is not stopped by this call; the
-			// caller blocks until it ends.
-			_cancelSearch = false;
+			// A search still running is cancelled, and the new one's values are set only once it
+			// has ended, so it reads none of them.
+			_cancelSearch = true;
 
 			// Wait for existing thread to finish
 			if (_curThread != null) {
@@ -105,6 +101,14 @@ namespace FindIt
 					_curThread.Join();
 				}
 			}
+
+			_flags = e.Flags;
+			_searchText = e.SearchText;
+			_searchDir = e.SearchDir;
+			_cancelSearch = false;
+
+			// Busy from here, so a caller that checks IsBusy right after this call sees the search
+			_isBusy = true;
 
 			// Launch new thread
 			_curThread = new Thread(new ThreadStart(searchAsync));
@@ -120,7 +124,7 @@ namespace FindIt
 			// Raise search started notification
 			DelegateHandler.Instance.StartSearchNotify(this);
 
-			// Only the Image list is cleared, whatever type is searched.
+			// Every type's list is cleared, whatever type is searched.
 			clearMedia();
 
 			// Empty SearchDir means My Documents first, then every drive. The My Documents path
@@ -174,8 +178,9 @@ namespace FindIt
 
 		private void clearMedia()
 		{
-			SearchResultsBase srb = (SearchResultsBase)_mediaList[SearchFlags.Image];
-			srb.Items.Clear();
+			foreach (SearchResultsBase srb in _mediaList.Values) {
+				srb.Items.Clear();
+			}
 		}
 
 		/// <summary>

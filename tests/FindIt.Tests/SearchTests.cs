@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using FindIt;
 using FindIt.Search;
@@ -69,6 +70,25 @@ namespace FindIt.Tests
 			App.UI(() => App.Field<Button>(search, "btnSearch").PerformClick());
 			App.WaitFor(() => !WMIAccess.Instance.IsBusy && !App.Field<BusyBar>(search, "busyBar1").IsActive
 				&& App.Field<Label>(search, "lblTask").Text == "" && App.Field<Button>(search, "btnSearch").Text == "Search");
+		}
+
+		[Fact]
+		public void ANewSearchStopsTheOneStillRunningAndListsOnlyItsOwnPictures()
+		{
+			SearchControl search = App.Field<SearchControl>(App.Form, "searchControl1");
+			WMIAccess.Instance.SearchActiveDrives(new SearchFilterArgs(SearchFlags.Image, "", string.Empty));
+			App.WaitFor(() => App.Field<Label>(search, "lblTask").Text.StartsWith("/"));
+
+			Thread next = new Thread(() => WMIAccess.Instance.SearchActiveDrives(new SearchFilterArgs(SearchFlags.Image, "cat", Folder)));
+			next.Start();
+			if (!next.Join(10000))
+			{
+				WMIAccess.Instance.CancelSearch();
+				Assert.Fail("The new search waited for the whole walk of the drives");
+			}
+			App.WaitFor(() => !WMIAccess.Instance.IsBusy && App.Field<Button>(search, "btnSearch").Text == "Search");
+			Assert.Equal("Found: 3 Pictures", App.UI(() => App.Field<Label>(App.Results, "lblResultsCount").Text));
+			Assert.Equal(new[] { "cat1.jpg", "cat2.png", "cat3.jpg" }, App.ListedNames().OrderBy(n => n));
 		}
 	}
 }
