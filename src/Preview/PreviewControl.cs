@@ -323,10 +323,10 @@ namespace FindIt.Preview
 				int cell_width = CELL_WIDTH;
 				int cell_height = CELL_HEIGHT;
 
-				// Columns are counted after holding back 16 px; rows round up. Example: width 288
-				// gives 272 / 80 = 3 columns, and 10 items give (9 / 3) + 1 = 4 rows and a scroll
-				// height of 320.
-				_cellWidthCount = (previewScrollControl1.Width - 16) / cell_width;
+				// Columns are counted after holding back 16 px, at least one; rows round up.
+				// Example: width 288 gives 272 / 80 = 3 columns, and 10 items give (9 / 3) + 1 = 4
+				// rows and a scroll height of 320.
+				_cellWidthCount = Math.Max(1, (previewScrollControl1.Width - 16) / cell_width);
 				_cellHeightCount = ((count - 1) / _cellWidthCount) + 1;
 				_scrollHeight = _cellHeightCount * cell_height;
 				previewScrollControl1.AutoScrollMinSize = 
@@ -340,6 +340,10 @@ namespace FindIt.Preview
 		private void handleViewerChange(object sender, SearchItem item)
 		{
 			_item = item;
+			if (_image != null)
+			{
+				_image.Dispose();
+			}
 			_image = null;
 			if (Prefs.Instance.ViewerMode == ViewerModeType.Full)
 			{
@@ -421,14 +425,17 @@ namespace FindIt.Preview
 			_searchDone = true;
 			if (Prefs.Instance.ViewerMode == ViewerModeType.Thumbnail)
 			{
-				// Blocks until the thread ends; with _searchDone now true it exits after a pass
-				// that makes no thumbnails.
+				// The running pass is cancelled, so the wait is for one thumbnail at most, and a
+				// new pass makes the rest in the background; with _searchDone now true it exits
+				// after a pass that makes no thumbnails.
 				if (_thumbThread != null && _thumbThread.IsAlive == true)
 				{
 					// Allow thumbnail thread to finish
+					_cancelThread = true;
 					_thumbThread.Join();      
 					_thumbThread = null;
 					_isBusy = false;
+					StartThumbnailThread();
 				}
 				resizeThumbnails();
 			}
@@ -437,6 +444,8 @@ namespace FindIt.Preview
 
 		private void handleViewerThumbCreate(object sender)
 		{
+			// Raised on the thumbnail thread; the grid is repainted from the UI thread
+			if (InvokeRequired) { BeginInvoke(new UpdateThumbnailDelegate(handleViewerThumbCreate), sender); return; }
 			previewScrollControl1.Invalidate();
 		}
 
@@ -499,6 +508,7 @@ namespace FindIt.Preview
 
 		private void handleViewerThumbnailDone(object sender)
 		{
+			if (InvokeRequired) { BeginInvoke(new ViewThumbnailDoneDelegate(handleViewerThumbnailDone), sender); return; }
 			if (Prefs.Instance.ViewerMode == ViewerModeType.Thumbnail)
 			{
 				previewScrollControl1.Invalidate();
@@ -695,6 +705,19 @@ namespace FindIt.Preview
 			e.Graphics.DrawImage(viewerImage, 22, 3, viewerImage.Width, viewerImage.Height);
 
 			e.Graphics.DrawPath(pen, main_area_path);
+
+			// What this paint made is released with it
+			pen.Dispose();
+			pen2.Dispose();
+			bk_brush.Dispose();
+			fr_brush.Dispose();
+			tl_brush.Dispose();
+			tl_item_brush.Dispose();
+			rb_brush.Dispose();
+			title_font.Dispose();
+			rb_font.Dispose();
+			main_area_path.Dispose();
+			viewerImage.Dispose();
 		}
 
 		private void PreviewControl_Resize(object sender, System.EventArgs e)
@@ -741,6 +764,7 @@ namespace FindIt.Preview
 				int left = (previewScrollControl1.Width - ntImage.Width) / 2;
 				int top = (previewScrollControl1.Height - ntImage.Height) / 2;
 				g.DrawImage(ntImage, left, top, ntImage.Width, ntImage.Height);
+				ntImage.Dispose();
 			}
 			if (imagePos.IsEmpty == false)
 			{
@@ -757,6 +781,8 @@ namespace FindIt.Preview
 					gp.AddLine(imagePos.Right, imagePos.Top, imagePos.Right, imagePos.Bottom);
 					gp.AddLine(imagePos.Right-1, imagePos.Bottom, imagePos.Left, imagePos.Bottom);
 					g.DrawPath(pen, gp);
+					pen.Dispose();
+					gp.Dispose();
 					imagePos.Offset(1, 1);
 					alpha /= 2;
 				}
@@ -811,16 +837,20 @@ namespace FindIt.Preview
 						int iy = (80-thumb2.Height)/2;
 						Rectangle imgRect = new Rectangle(x+ix, y+iy, thumb2.Width, thumb2.Height);
 						g.DrawImage(thumb2, imgRect);
+						thumb2.Dispose();
 					}
 					if (item.Selected == true)
 					{
 						outerRect.Inflate(2, 2);
 						GraphicsPath path = CommonUtils.GetRoundedRectanglePath(outerRect, 3);
 						g.DrawPath(pen, path);
-				
+						path.Dispose();
 					}
 				}
 			}
+			pen.Dispose();
+			pen2.Dispose();
+			item_brush.Dispose();
 		}
 
 		#endregion
@@ -997,6 +1027,7 @@ namespace FindIt.Preview
 								item.Height = ehelp.ImageHeight;
 
 								item.ThumbNail = CommonUtils.CreateImageThumbnail(srcImg, 60, 60);
+								srcImg.Dispose();
 							}
 
 							if (item.ThumbNail != null)
@@ -1087,7 +1118,9 @@ namespace FindIt.Preview
 				}
 				try
 				{
-					_image = new Bitmap(_item.Filepath);
+					Image image = new Bitmap(_item.Filepath);
+					_image.Dispose();
+					_image = image;
 					_image.RotateFlip(CommonUtils.GetRotateFlipType(_item.RotateAngle));
 					// Stored dimensions follow the rotation, so 90 and 270 swap width and height.
 					_item.Width = _image.Width;
@@ -1109,7 +1142,9 @@ namespace FindIt.Preview
 				}
 				try
 				{
-					_image = new Bitmap(_item.Filepath);
+					Image image = new Bitmap(_item.Filepath);
+					_image.Dispose();
+					_image = image;
 					_image.RotateFlip(CommonUtils.GetRotateFlipType(_item.RotateAngle));
 					_item.Width = _image.Width;
 					_item.Height = _image.Height;

@@ -181,8 +181,9 @@ namespace FindIt.Preview
 						break;
 				}
 			}
-			// Returning true marks the arrow key as consumed so it goes no further.
-			return handled;
+			// Returning true marks the arrow key as consumed so it goes no further; any other key
+			// goes on to the parent and the form, whose menu takes its shortcuts.
+			return handled || base.ProcessCmdKey(ref msg, keyData);
 		}
 	}
 }

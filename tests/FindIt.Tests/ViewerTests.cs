@@ -173,6 +173,25 @@ namespace FindIt.Tests
 
 			App.Select(arrival[7]);
 			Assert.Equal(new[] { 7 }, grid());
+
+			// A key the grid does not take goes on to the form: Alt, then T, opens the Tools menu
+			Action<int, Keys> key = (message, keys) => App.Call(ScrollControl, "ProcessCmdKey",
+				Message.Create(IntPtr.Zero, message, (IntPtr) (keys & Keys.KeyCode), IntPtr.Zero), keys);
+			bool opened = false;
+			EventHandler popup = (sender, e) => opened = true;
+			MenuItem tools = App.Field<MenuItem>(App.Form, "menuTools");
+			tools.Popup += popup;
+			key(0x104, Keys.Menu | Keys.Alt);
+			key(0x104, Keys.T | Keys.Alt);
+			key(0x100, Keys.Escape);
+			tools.Popup -= popup;
+			Assert.True(opened);
+
+			// A grid narrower than one column still lays the thumbnails out, one to a row
+			int width = App.UI(() => ScrollControl.Width);
+			App.Form.BeginInvoke((Action) (() => ScrollControl.Width = 90));
+			App.WaitFor(() => App.Field<int>(App.Preview, "_cellWidthCount") == 1);
+			App.UI(() => ScrollControl.Width = width);
 			ShowView("btnFullView_Click");
 		}
 	}
