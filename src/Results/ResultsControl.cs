@@ -452,15 +452,16 @@ namespace FindIt.Results
                         idx++;
                     }
                     // Nothing is sent and the chosen set is kept when every file was skipped or
-                    // the run was cancelled.
+                    // the run was cancelled, and it is also kept when the mail client fails.
                     if (_arrEmailAttachments.Count > 0)
                     {
                         subject = "Check these files out!";
                         body = "I attached some files for you to look at";
-                        sendEmailHelper.SendEmail(subject, body);
-
-                        // clear the list of things to email
-                        _processEmail.Clear();
+                        if (sendEmailHelper.SendEmail(subject, body) == 0)
+                        {
+                            // clear the list of things to email
+                            _processEmail.Clear();
+                        }
                     }
                 }
                 else
@@ -594,7 +595,12 @@ namespace FindIt.Results
                         strFilepath =
                             CommonUtils.ProcessImage(item.Filepath, szResize.Width, szResize.Height,item.RotateAngle);
 					}
-					Bitmap img = new Bitmap(strFilepath);
+					// The clipboard gets a copy, so the file is not held open while it is there
+					Bitmap img;
+					using (Bitmap file = new Bitmap(strFilepath))
+					{
+						img = new Bitmap(file);
+					}
                     DataObject data = new DataObject(img);
 					// With false, the data is not kept on the clipboard after the program exits.
 					Clipboard.SetDataObject(data, false);
@@ -660,6 +666,15 @@ namespace FindIt.Results
 			g.FillRectangle(colourControls, 1, lvResults.Bottom + 9, this.Width - 3, this.Height - lvResults.Bottom + 8);
             g.DrawLine(penDark, 0, lvResults.Bottom + 8, this.Width, lvResults.Bottom + 8);
 			g.DrawPath(penDark, rcRgn);
+
+			// What this paint made is released with it
+			penDark.Dispose();
+			penDither.Dispose();
+			sbBkgnd.Dispose();
+			sbTitleBkgnd.Dispose();
+			rcRgn.Dispose();
+			resultsTitle.Dispose();
+			colourControls.Dispose();
 		}
 		private void ResultsControl_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{

@@ -94,21 +94,29 @@ namespace FindIt.Results
 		}
 
 		/// <summary>
-		/// MAPI_DIALOG opens the mail client's compose window. The native result is kept in _error.
+		/// MAPI_DIALOG opens the mail client's compose window. The native result is kept in _error
+		/// and returned: 0 when the message went to the mail client.
 		/// Reset clears only the message, so the attachment lists carry over to the next call.
 		/// </summary>
-		public void SendEmail( string subject, string body )
+		public int SendEmail( string subject, string body )
 		{
 			_lastMsg = new MapiMessage();
 
 			_lastMsg.subject = subject;
 			_lastMsg.noteText = body;
 			// This native block must stay valid until MAPISendMail returns; Dealloc frees it
-			// afterwards.
+			// afterwards, also when the call throws.
 			_lastMsg.files = AllocAttachs(out _lastMsg.fileCount);
-			_error = MAPISendMail(IntPtr.Zero, IntPtr.Zero, _lastMsg, MAPI_DIALOG, 0);
-			Dealloc();
-			Reset();
+			try
+			{
+				_error = MAPISendMail(IntPtr.Zero, IntPtr.Zero, _lastMsg, MAPI_DIALOG, 0);
+			}
+			finally
+			{
+				Dealloc();
+				Reset();
+			}
+			return _error;
 		} 
 
 		private IntPtr AllocAttachs(out int fileCount)
