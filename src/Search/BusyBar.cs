@@ -48,7 +48,7 @@ namespace FindIt.Search
 
 			_isActive = false;
 
-			_timer = new System.Windows.Forms.Timer();
+			_timer = new System.Windows.Forms.Timer(components);
 			// Each tick moves 5 px every 250 ms. A 200-px bar wraps on the 41st tick (205 > 200),
 			// about 10 seconds per sweep.
 			_timer.Interval = 250;
@@ -133,6 +133,9 @@ namespace FindIt.Search
 				pe.Graphics.DrawRectangle(borderDark, rect);
 				rect.Offset(-1, -1);
 				pe.Graphics.DrawRectangle(borderLight, rect);
+				lgb0.Dispose();
+				borderDark.Dispose();
+				borderLight.Dispose();
 			}
 
 			base.OnPaint( pe );
