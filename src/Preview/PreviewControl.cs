@@ -278,7 +278,7 @@ namespace FindIt.Preview
 
 		private void resizeImage()
 		{
-			float wh_ratio = (float) 0x100/ (float) 0xc0;
+			float wh_ratio = 256f / 192f;
 			if (_image != null)
 			{
 				// Only pictures larger than the control are scaled; smaller ones keep their own
@@ -320,15 +320,12 @@ namespace FindIt.Preview
 			int count = _thumbNails.Count;
 			if (count > 0 && previewScrollControl1.Width > 0)
 			{
-				int cell_width = CELL_WIDTH;
-				int cell_height = CELL_HEIGHT;
-
 				// Columns are counted after holding back 16 px, at least one; rows round up.
 				// Example: width 288 gives 272 / 80 = 3 columns, and 10 items give (9 / 3) + 1 = 4
 				// rows and a scroll height of 320.
-				_cellWidthCount = Math.Max(1, (previewScrollControl1.Width - 16) / cell_width);
+				_cellWidthCount = Math.Max(1, (previewScrollControl1.Width - 16) / CELL_WIDTH);
 				_cellHeightCount = ((count - 1) / _cellWidthCount) + 1;
-				_scrollHeight = _cellHeightCount * cell_height;
+				_scrollHeight = _cellHeightCount * CELL_HEIGHT;
 				previewScrollControl1.AutoScrollMinSize = 
 					new Size(0, _scrollHeight);
 			}
@@ -833,8 +830,8 @@ namespace FindIt.Preview
 						}
 						// Centres the thumbnail in its 80 x 80 cell, while the frame above sits
 						// THUMB_SPACE in from the cell corner.
-						int ix = (80-thumb2.Width)/2;
-						int iy = (80-thumb2.Height)/2;
+						int ix = (CELL_WIDTH-thumb2.Width)/2;
+						int iy = (CELL_HEIGHT-thumb2.Height)/2;
 						Rectangle imgRect = new Rectangle(x+ix, y+iy, thumb2.Width, thumb2.Height);
 						g.DrawImage(thumb2, imgRect);
 						thumb2.Dispose();
@@ -867,21 +864,18 @@ namespace FindIt.Preview
 		{
 			// Calculate which image to start and end at
 			int scroll_pos = previewScrollControl1.AutoScrollPosition.Y;
-			int upperRow = -scroll_pos/80;
-			int upperRow1 = Math.Max(upperRow, 0);
-			int maxRow = (previewScrollControl1.Height - scroll_pos) / 80;
+			int upperRow = Math.Max(-scroll_pos/CELL_HEIGHT, 0);
+			int maxRow = (previewScrollControl1.Height - scroll_pos) / CELL_HEIGHT;
 			if (maxRow > _cellHeightCount)
 			{
 				maxRow = _cellHeightCount;
 			}
-			int iStart = upperRow1 * _cellWidthCount;
-			int iEnd = (maxRow * _cellWidthCount) + _cellWidthCount - 1;
-			if (iEnd > _thumbNails.Count - 1)
+			start = upperRow * _cellWidthCount;
+			end = (maxRow * _cellWidthCount) + _cellWidthCount - 1;
+			if (end > _thumbNails.Count - 1)
 			{
-				iEnd = _thumbNails.Count - 1;
+				end = _thumbNails.Count - 1;
 			}
-			start = iStart;
-			end = iEnd;
 		}
 
 		private void adjustPreviewControl()
@@ -1017,7 +1011,7 @@ namespace FindIt.Preview
 							{
 								// A file that cannot be opened still gets a placeholder thumbnail,
 								// so later passes do not try it again.
-								item.ThumbNail = CommonUtils.CreateImageThumbnail(noImage, 60, 60);
+								item.ThumbNail = CommonUtils.CreateImageThumbnail(noImage, THUMB_WIDTH, THUMB_HEIGHT);
 							}
 							else
 							{ 
@@ -1026,7 +1020,7 @@ namespace FindIt.Preview
 								item.Width = ehelp.ImageWidth;
 								item.Height = ehelp.ImageHeight;
 
-								item.ThumbNail = CommonUtils.CreateImageThumbnail(srcImg, 60, 60);
+								item.ThumbNail = CommonUtils.CreateImageThumbnail(srcImg, THUMB_WIDTH, THUMB_HEIGHT);
 								srcImg.Dispose();
 							}
 
@@ -1080,10 +1074,10 @@ namespace FindIt.Preview
 			int row = index / _cellWidthCount;
 			
 			// Calculate the scroll position needed to see row
-			int scroll_above = (row)*80;
+			int scroll_above = row*CELL_HEIGHT;
 			
 			// Calculate the scroll position needed to see the next row.
-			int scroll_below = scroll_above - previewScrollControl1.Height + 80;
+			int scroll_below = scroll_above - previewScrollControl1.Height + CELL_HEIGHT;
 
 			int start = -1;
 			int end = -1;
@@ -1164,11 +1158,11 @@ namespace FindIt.Preview
 		{
 			_startSelPoint = new Point(e.X, e.Y);
 			previewScrollControl1.Focus();
-			if (Prefs.Instance.ViewerMode != ViewerModeType.Thumbnail || e.X / 80 >= _cellWidthCount)
+			if (Prefs.Instance.ViewerMode != ViewerModeType.Thumbnail || e.X / CELL_WIDTH >= _cellWidthCount)
 			{
 				return;
 			}
-			int i = (e.X / 80) + ((e.Y - previewScrollControl1.AutoScrollPosition.Y) / 80) * _cellWidthCount;
+			int i = (e.X / CELL_WIDTH) + ((e.Y - previewScrollControl1.AutoScrollPosition.Y) / CELL_HEIGHT) * _cellWidthCount;
 			if (i < 0 || i >= _thumbNails.Count)
 			{
 				return;
@@ -1229,8 +1223,8 @@ namespace FindIt.Preview
 				// coordinates. Example: scrolled 170 and y 30 gives 200, row 2.
 				int ey = e.Y - scroll_pos;
 
-				int ix = ex/80;
-				int iy = ey/80;
+				int ix = ex/CELL_WIDTH;
+				int iy = ey/CELL_HEIGHT;
 
 				// Points right of the last column lie in the margin and clear the tooltip.
 				if (ix < _cellWidthCount)
@@ -1349,7 +1343,7 @@ namespace FindIt.Preview
 			if (Prefs.Instance.ViewerMode == ViewerModeType.Thumbnail)
 			{
 				Point p = this.PointToClient (System.Windows.Forms.Control.MousePosition);
-				int ix = p.X/80;
+				int ix = p.X/CELL_WIDTH;
 				if (ix < _cellWidthCount)
 				{
 					// Double-click opens the current selection, not the cell under the pointer.
