@@ -596,8 +596,8 @@ namespace FindIt
 
 		private void menuAutoSizeImage_Click(object sender, System.EventArgs e)
 		{
-			AutoResizeImageDlg aboutBox = new AutoResizeImageDlg();
-			aboutBox.ShowDialog();
+			AutoResizeImageDlg autoResizeImageDlg = new AutoResizeImageDlg();
+			autoResizeImageDlg.ShowDialog();
 		}
 
 		private void customSplitter1_SplitterMoving(object sender, System.Windows.Forms.SplitterEventArgs e)
