@@ -240,8 +240,6 @@ namespace FindIt
 					}
 				}
 				
-				SearchResultsBase srb = (SearchResultsBase)_mediaList[_flags];
-				
 				ArrayList filterList = MediaFilterInfo.GetFilterExtention(_flags);
 				foreach (string curExt in filterList) {
 

@@ -87,12 +87,12 @@ namespace FindIt.Preview
 			{
 				// The low word of wParam is the scroll request code and the high word is the thumb
 				// position. For example, 0x00320005 gives ThumbTrack at position 50.
-				uint wParam = (uint)((IntPtr)m.WParam).ToInt32();
+				uint wParam = (uint)m.WParam.ToInt32();
 				HorzScrollValueChangedHandler( this, new ScrollEventArgs( GetEventType(wParam & 0xffff), (int)(wParam >> 16) ) );
 			}
 			else if( m.Msg == WM_VSCROLL && VertScrollValueChangedHandler != null ) 
 			{
-				uint wParam = (uint)((IntPtr)m.WParam).ToInt32();
+				uint wParam = (uint)m.WParam.ToInt32();
 				VertScrollValueChangedHandler( this, new ScrollEventArgs( GetEventType(wParam & 0xffff), (int)(wParam >> 16) ) );
 			}
 		}

@@ -43,7 +43,7 @@ namespace FindIt.Results
         {
             get
             {
-                return ((lvResults.SelectedItems.Count > 0));
+                return lvResults.SelectedItems.Count > 0;
             }
         }
         public static Hashtable DefaultMediaImages
@@ -348,7 +348,7 @@ namespace FindIt.Results
             // Keys count up from 0 in arrival order, so the key is the item's position in the
             // search. It is not its row in the list, and it still holds after a column sort.
             // handleViewerSelectionChange looks rows up by this key.
-            _lvRefList.Add((int)_lvRefList.Count, lvi);
+            _lvRefList.Add(_lvRefList.Count, lvi);
             lvResults.Items.Add(lvi);
             string strResult;
             strResult = "Found: ";
@@ -646,7 +646,6 @@ namespace FindIt.Results
 		private void paintBackground(Graphics g)
 		{
 			Pen penDark = new Pen(Color.Black, 2);
-            Pen penDither = new Pen(Color.Black, 2);
             SolidBrush sbBkgnd = new SolidBrush(Color.FromArgb(250, 250, 253));
             SolidBrush sbTitleBkgnd = new SolidBrush(Color.FromArgb(255, 60, 90, 130));    
             // The region is one pixel short on the right and bottom, so the 2 px outline drawn at
@@ -669,7 +668,6 @@ namespace FindIt.Results
 
 			// What this paint made is released with it
 			penDark.Dispose();
-			penDither.Dispose();
 			sbBkgnd.Dispose();
 			sbTitleBkgnd.Dispose();
 			rcRgn.Dispose();

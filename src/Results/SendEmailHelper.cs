@@ -142,9 +142,8 @@ namespace FindIt.Results
         
 			for (int i = 0; i < _attachments.Count; i++) 
 			{
-				string temp = _attachments[i] as string;
 				fileDesc.name = _filenames[i] as string;
-				fileDesc.path = temp; 
+				fileDesc.path = _attachments[i] as string;
 				// false because the block is fresh memory with nothing to free; the native string
 				// copies made here are released in Dealloc.
 				Marshal.StructureToPtr( fileDesc, (IntPtr)ptr, false );
