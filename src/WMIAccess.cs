@@ -147,7 +147,7 @@ namespace FindIt
 						// The drive walk passes true so My Documents is not searched twice.
 						if (Directory.Exists(partition)) {
 							try {
-								//exitSearch is set to true when the running
+								//_cancelSearch is set to true when the running
 								//thread wants to finish
 								if (_cancelSearch) {
 									break;
@@ -226,7 +226,7 @@ namespace FindIt
 						// Signal found directory
 						DelegateHandler.Instance.SearchTaskNotify(this, curDir);
 
-						//exitSearch is set to true when the running
+						//_cancelSearch is set to true when the running
 						//thread wants to finish
 						if (_cancelSearch) {
 							// After this break the file loop below still runs and can report one
@@ -299,7 +299,7 @@ namespace FindIt
 								DelegateHandler.Instance.SearchAddItemNotify(this, item);
 							}
 							
-							//exitSearch is set to true when the running
+							//_cancelSearch is set to true when the running
 							//thread wants to finish
 							if (_cancelSearch) {
 								// Stops right after the current file.
@@ -308,7 +308,7 @@ namespace FindIt
 						}
 					}
 						
-					//exitSearch is set to true when the running
+					//_cancelSearch is set to true when the running
 					//thread wants to finish
 					if (_cancelSearch) {
 						break;
