@@ -25,7 +25,7 @@ namespace FindIt
 		Original,
 	}
 
-	#region Delagates
+	#region Delegates
 	/// <summary>
 	/// WMIAccess raises its DelegateHandler notifications on its search thread, not the UI thread.
 	/// </summary>
