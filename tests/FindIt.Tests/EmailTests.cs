@@ -12,7 +12,7 @@ using Xunit;
 namespace FindIt.Tests
 {
 	/// <summary>
-	/// Email (job 9): the chosen pictures at a quality, through the progress dialog, to the mail
+	/// Email: the chosen pictures at a quality, through the progress dialog, to the mail
 	/// client's stand-in, which prints the message on standard output.
 	/// </summary>
 	[Collection("App")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace FindIt.Tests
 {
 	/// <summary>
-	/// Help and About (jobs 14 and 15).
+	/// Help and About.
 	/// </summary>
 	[Collection("App")]
 	public class HelpAboutTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace FindIt.Tests
 {
 	/// <summary>
-	/// The results panel: sort, copy, drag and auto-resize (jobs 3, 10, 11, 12).
+	/// The results panel: sort, copy, drag and auto-resize.
 	/// </summary>
 	[Collection("App")]
 	public class ResultsTests : IDisposable

@@ -9,7 +9,7 @@ using Xunit;
 namespace FindIt.Tests
 {
 	/// <summary>
-	/// Searching through the search panel (job 2) and the matching rules WMIAccess holds.
+	/// Searching through the search panel and the matching rules WMIAccess holds.
 	/// </summary>
 	[Collection("App")]
 	public class SearchTests

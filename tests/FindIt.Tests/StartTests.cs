@@ -9,7 +9,7 @@ using Xunit;
 namespace FindIt.Tests
 {
 	/// <summary>
-	/// Start, unlock, preferences, menus and exit (jobs 1, 13, 16 and 17).
+	/// Start, unlock, preferences, menus and exit.
 	/// </summary>
 	[Collection("App")]
 	public class StartTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace FindIt.Tests
 {
 	/// <summary>
-	/// The viewer: full view, rotation and thumbnails (jobs 4, 5 and 6).
+	/// The viewer: full view, rotation and thumbnails.
 	/// </summary>
 	[Collection("App")]
 	public class ViewerTests
